@@ -11,7 +11,7 @@ namespace KactusServer
         public static ServiceHost Open(int port)
         {
             ServiceHost host = new ServiceHost(typeof(KactusService));
-            host.AddServiceEndpoint(typeof(IKNmPsiscWCF), new NetTcpBinding(SecurityMode.None), "net.tcp://localhost:" + port + "/IKNmPsiscWCF");
+            host.AddServiceEndpoint(typeof(IKNmPsiscWCF), new NetTcpBinding(SecurityMode.Transport), "net.tcp://localhost:" + port + "/IKNmPsiscWCF");
             host.Open();
             return host;
         }
