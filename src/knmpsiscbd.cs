@@ -77,7 +77,7 @@ namespace KNmPsiscBD
             {
                 throw new System.Runtime.InteropServices.COMException(e.Message);
             }
-            catch (CommunicationException ce)
+            catch (CommunicationException)
             {
                 InicializaServer();
                 vData = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
@@ -86,7 +86,7 @@ namespace KNmPsiscBD
 
                 return vData;
             }
-            catch (TimeoutException te)
+            catch (TimeoutException)
             {
                 InicializaServer();
                 vData = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
@@ -132,14 +132,14 @@ namespace KNmPsiscBD
             {
                 throw new System.Runtime.InteropServices.COMException(e.Message);
             }
-            catch (CommunicationException ce)
+            catch (CommunicationException)
             {
                 InicializaServer();
                 data = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref sParams, ref OwnerData);
                 Params = "";
                 return data;
             }
-            catch (TimeoutException te)
+            catch (TimeoutException)
             {
                 InicializaServer();
                 data = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref sParams, ref OwnerData);
@@ -174,7 +174,7 @@ namespace KNmPsiscBD
             {
                 throw new System.Runtime.InteropServices.COMException(e.Message);
             }
-            catch (CommunicationException ce)
+            catch (CommunicationException)
             {
                 InicializaServer();
                 return com.AS_DataRequest(ProviderName, pData);
@@ -202,7 +202,7 @@ namespace KNmPsiscBD
             {
                 throw new System.Runtime.InteropServices.COMException(e.Message);
             }
-            catch (CommunicationException ce)
+            catch (CommunicationException)
             {
                 InicializaServer();
                 return com.AS_GetProviderNames();
@@ -229,7 +229,7 @@ namespace KNmPsiscBD
             {
                 throw new System.Runtime.InteropServices.COMException(e.Message);
             }
-            catch (CommunicationException ce)
+            catch (CommunicationException)
             {
                 InicializaServer();
                 return com.AS_GetParams(ProviderName, ref OwnerData);
@@ -256,7 +256,7 @@ namespace KNmPsiscBD
             {
                 throw new System.Runtime.InteropServices.COMException(e.Message);
             }
-            catch (CommunicationException ce)
+            catch (CommunicationException)
             {
                 InicializaServer();
                 return com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
@@ -538,7 +538,7 @@ namespace KNmPsiscBD
             {
                 throw new System.Runtime.InteropServices.COMException(e.Message);
             }
-            catch (CommunicationException ce)
+            catch (CommunicationException)
             {
                 InicializaServer();
                 Object[] pIN;
@@ -550,7 +550,7 @@ namespace KNmPsiscBD
 
                 return result;
             }
-            catch (TimeoutException te)
+            catch (TimeoutException)
             {
                 InicializaServer();
                 Object[] pIN;
