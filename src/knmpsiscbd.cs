@@ -468,8 +468,7 @@ namespace KNmPsiscBD
                 Object[] pIN;
                 pIN = (object[])pDataIN;
 
-                int result = com.GenerarRMT(pIN);
-                return result;
+                return com.GenerarRMT(pIN);
 
             }
             catch (FaultException e)
